@@ -1,0 +1,24 @@
+using CustomerSubscriptionDashBoard.Services;
+using Microsoft.AspNetCore.Mvc;
+
+namespace CustomerSubscriptionDashBoard.Controllers
+{
+    public class SubscriptionController : Controller
+    {
+        private readonly ISubscriptionService service;
+
+        public SubscriptionController(ISubscriptionService Service)
+        {
+            service = Service;
+        }
+        [HttpGet]
+        public async Task<ActionResult<double>> TotalChargingDays()
+        {
+            var totalResult = service.TotalChargingDays().Result;
+            return Ok(totalResult);
+        }
+      
+    }
+
+
+}

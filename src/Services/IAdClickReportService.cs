@@ -1,0 +1,11 @@
+using CustomerSubscriptionDashBoard.DTOs.AdCompanyDTOs;
+
+namespace CustomerSubscriptionDashBoard.Services
+{
+    public interface IAdClickReportService
+    {
+        public Task CaluclateReport(DateTime date);
+
+        public Task<List<TotalAdClickDTO>> GetReports(DateTime day);
+    }
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace CustomerSubscriptionDashBoard.Services
+{
+    public interface ILandingPageService
+    {
+        public Task CheckLandingPage();
+        public Task SendEmailDownPages();
+    }
+}
