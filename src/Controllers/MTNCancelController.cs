@@ -1,5 +1,4 @@
 using CustomerSubscriptionDashBoard.Entities;
-using CustomerSubscriptionDashBoard.Extensions;
 using CustomerSubscriptionDashBoard.GenericRepository;
 using CustomerSubscriptionDashBoard.Models;
 using CustomerSubscriptionDashBoard.Services;

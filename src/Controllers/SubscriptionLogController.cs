@@ -1,8 +1,6 @@
 using CustomerSubscriptionDashBoard.DTOs;
 using CustomerSubscriptionDashBoard.DTOs.LogDTOs;
 using CustomerSubscriptionDashBoard.Entities;
-using CustomerSubscriptionDashBoard.Exeption;
-using CustomerSubscriptionDashBoard.Helper;
 using CustomerSubscriptionDashBoard.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;

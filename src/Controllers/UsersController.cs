@@ -1,9 +1,6 @@
 using CustomerSubscriptionDashBoard.Entities;
 using CustomerSubscriptionDashBoard.Helpers;
-using CustomerSubscriptionDashBoard.MapperHandler;
 using CustomerSubscriptionDashBoard.Models;
-using CustomerSubscriptionDashBoard.RepoService.UnitOfWork;
-using CustomerSubscriptionDashBoard.Tools;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;

@@ -1,0 +1,6 @@
+namespace CustomerSubscriptionDashBoard.Services
+{
+    public interface IRenravelService
+    {
+    }
+}
