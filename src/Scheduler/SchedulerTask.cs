@@ -4,7 +4,7 @@ using Quartz.Impl;
 namespace CustomerSubscriptionDashBoard.Scheduler
 {
     /// <summary>
-    /// Holds the cron schedules for both jobs and starts the default Quartz scheduler.
+    /// Starts the default Quartz scheduler and schedules both jobs on their cron expressions.
     /// </summary>
     public class SchedulerTask
     {
@@ -28,6 +28,10 @@ namespace CustomerSubscriptionDashBoard.Scheduler
                 {
                     await scheduler.Start();
                 }
+                await scheduler.ScheduleJob(JobBuilder.Create<BackgroundTask>().Build(),
+                    TriggerBuilder.Create().WithCronSchedule(ScheduleCronExpression).Build());
+                await scheduler.ScheduleJob(JobBuilder.Create<ChargingBackgroundTask>().Build(),
+                    TriggerBuilder.Create().WithCronSchedule(ChargingScheduleCronExpression).Build());
             }
             catch (Exception )
             {
