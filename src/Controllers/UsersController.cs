@@ -93,7 +93,7 @@ namespace CustomerSubscriptionDashBoard.Controllers
                         userEntity.PhoneNumberConfirmed = true;
 
                         // add new user to databse
-                        var result = await UserManager.CreateAsync(userEntity, userEntity.PasswordHash);
+                        var result = await UserManager.CreateAsync(userEntity, model.Password);
 
                         if (result.Succeeded)
                         {

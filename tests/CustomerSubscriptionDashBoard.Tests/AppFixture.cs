@@ -2,6 +2,7 @@ using CustomerSubscriptionDashBoard.Data;
 using CustomerSubscriptionDashBoard.Entities;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
+using System.Text.RegularExpressions;
 
 namespace CustomerSubscriptionDashBoard.Tests;
 
@@ -26,6 +27,31 @@ public class AppFixture : WebApplicationFactory<Program>
         };
         Db(db => { db.Services.Add(service); return db.SaveChanges(); });
         return service;
+    }
+
+    /// <summary>
+    /// A client that made a user through Users/Create and logged in through Users/LogIn.
+    /// </summary>
+    public async Task<HttpClient> LoggedInClient()
+    {
+        var client = CreateClient();
+        var name = "user" + Guid.NewGuid().ToString("N")[..8];
+        await PostForm(client, "/Users/Create", new() { ["UserName"] = name, ["Password"] = Password });
+        await PostForm(client, "/Users/LogIn", new() { ["UserName"] = name, ["Password"] = Password });
+        return client;
+    }
+
+    public const string Password = "Secret-123";
+
+    /// <summary>
+    /// Opens the form page for its antiforgery token, then posts the fields to the same address.
+    /// </summary>
+    public static async Task<HttpResponseMessage> PostForm(HttpClient client, string url, Dictionary<string, string> fields, string? formUrl = null)
+    {
+        var page = await client.GetStringAsync(formUrl ?? url);
+        var token = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        fields["__RequestVerificationToken"] = token;
+        return await client.PostAsync(url, new FormUrlEncodedContent(fields));
     }
 
     public static string NewPhone() => "9" + Random.Shared.Next(10000000, 99999999);
