@@ -30,7 +30,8 @@ namespace CustomerSubscriptionDashBoard.Data
         {
             base.OnModelCreating(builder);
             builder.Entity<ServiceSubscriber>().HasOne(ss => ss.subscriber).WithMany().HasForeignKey(ss => ss.subscriberPhone);
-            builder.Entity<AdCompanyClick>().HasOne(c => c.Service).WithMany().HasForeignKey(c => c.serviceId);
+            builder.Entity<AdCompanyClick>().HasOne(c => c.Service).WithMany().HasForeignKey(c => c.serviceId).OnDelete(DeleteBehavior.SetNull);
+            builder.Entity<Subscription>().HasOne(s => s.serviceSubscriber).WithMany().OnDelete(DeleteBehavior.Cascade);
         }
     }
 }

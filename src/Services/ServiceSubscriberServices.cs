@@ -36,7 +36,7 @@ namespace CustomerSubscriptionDashBoard.Services
         {
             // Sorted by company, then service, then creation time so the list groups rows per
             // service.
-            var subs = serviceSubscriberRepo.GetAll(null,null,new string[] {"service" }).Value.OrderBy(ss => ss.service.company).ThenBy(ss=>ss.service).ThenBy(ss => ss.created_at).ToList();
+            var subs = serviceSubscriberRepo.GetAll(null,null,new string[] {"service" }).Value.OrderBy(ss => ss.service.company).ThenBy(ss=>ss.service.Name).ThenBy(ss => ss.created_at).ToList();
             var models = subs.Select(ss =>  serSubscriberModel.GetDTO(ss));
             return models;
         }

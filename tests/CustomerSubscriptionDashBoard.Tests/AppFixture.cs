@@ -2,6 +2,7 @@ using CustomerSubscriptionDashBoard.Data;
 using CustomerSubscriptionDashBoard.Entities;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
+using System.Net.Http.Json;
 using System.Text.RegularExpressions;
 
 namespace CustomerSubscriptionDashBoard.Tests;
@@ -52,6 +53,23 @@ public class AppFixture : WebApplicationFactory<Program>
         var token = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
         fields["__RequestVerificationToken"] = token;
         return await client.PostAsync(url, new FormUrlEncodedContent(fields));
+    }
+
+    /// <summary>
+    /// The table row of a page that holds text, its tags and spaces dropped: "a|b|c|".
+    /// </summary>
+    public static string Row(string page, string text)
+    {
+        var row = Regex.Matches(page, "<tr>(.*?)</tr>", RegexOptions.Singleline).First(m => m.Value.Contains(text)).Groups[1].Value;
+        return Regex.Replace(Regex.Replace(row, "</t[dh]>", "|"), "<[^>]+>|\\s+", "");
+    }
+
+    public static int Rows(string page) => Regex.Matches(page, "<tr>\\s*<td>").Count;
+
+    public async Task Subscribe(string phone, Guid serviceId, bool status)
+    {
+        var response = await CreateClient().PostAsJsonAsync("/SubscriptionLog/CreatefromAPI", new { subscriberPhone = phone, serviceId, status });
+        response.EnsureSuccessStatusCode();
     }
 
     public static string NewPhone() => "9" + Random.Shared.Next(10000000, 99999999);
