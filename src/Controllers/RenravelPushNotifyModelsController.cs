@@ -106,7 +106,7 @@ namespace CustomerSubscriptionDashBoard.Controllers
         // For more details, see http://go.microsoft.com/fwlink/?LinkId=317598.
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public async Task<IActionResult> Edit(int id, [Bind("Id,msisdn,service_code,status,sub_date,expire_date,retry_date,createDate")] RenravelPushNotifyModel renravelPushNotifyModel)
+        public async Task<IActionResult> Edit(int id, [Bind("Id,msisdn,service_code,status,sub_date,expire_date,retry_date,createDate,ServiceId,amount,previous_subscribed,unsubscription,Day,Month,Year")] RenravelPushNotifyModel renravelPushNotifyModel)
         {
             if (id != renravelPushNotifyModel.Id)
             {
@@ -192,7 +192,7 @@ namespace CustomerSubscriptionDashBoard.Controllers
         public async Task<IActionResult> ReCaluclateYear(int month)
         {
             DateTime today = DateTime.Now;
-            var checkDate = new DateTime(2024, month, 1);
+            var checkDate = new DateTime(today.Year, month, 1);
             var endMonth = checkDate.AddMonths(1);
             while (checkDate < endMonth && checkDate < today)
             {

@@ -12,7 +12,7 @@ namespace CustomerSubscriptionDashBoard.Entities
         public string URL { get; set; }
         public DateTime LastUpdate { get; set; }
         public bool IsActive {  get; set; }
-        public Service Service { get; set; }
+        public Service? Service { get; set; }
 
     }
 }

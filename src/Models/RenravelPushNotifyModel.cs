@@ -23,7 +23,7 @@ namespace CustomerSubscriptionDashBoard.Models
         public decimal? amount { get; set; }
         public DateTime createDate { get; set; }
         public Guid ServiceId { get; set; }
-        public Service Service { get; set; }
+        public Service? Service { get; set; }
         public int Day { get; set; }
         public int Month { get; set; }
         public int Year { get; set; }

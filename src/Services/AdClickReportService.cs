@@ -80,12 +80,12 @@ namespace CustomerSubscriptionDashBoard.Services
                 _Repo.Save();
                 return;
             }
-            // Only the date and the three daily totals are copied over. Any other fields on an
-            // existing row keep the values they already had.
+            // The date, the three daily totals and the month-to-date conversions are copied over.
             find.UpdateDate=report.UpdateDate;
             find.TotalClick = report.TotalClick;
             find.TotalConversion = report.TotalConversion;
             find.TotalConfirm = report.TotalConfirm;
+            find.ClickConversionByMonth = report.ClickConversionByMonth;
             _Repo.Update(find);
             _Repo.Save();
         }

@@ -44,14 +44,14 @@ namespace CustomerSubscriptionDashBoard.Services
                     // timeout.
                     if (!response.IsSuccessStatusCode)
                     {
-                       Update(page, false);
+                       await Update(page, false);
                     }else
-                        Update(page, true);
+                        await Update(page, true);
                 }
                 catch(Exception ex)
                 {
                     
-                    Update(page, false);
+                    await Update(page, false);
 
 
                 }
@@ -81,7 +81,7 @@ namespace CustomerSubscriptionDashBoard.Services
         /// The alert goes out only on the change from active to inactive, so a page that stays down
         /// is not re-announced on each check.
         /// </summary>
-        private async void  Update(LandingPage page, bool status)
+        private async Task Update(LandingPage page, bool status)
         {
             // This check must run before IsActive is overwritten below, otherwise the previous
             // state is lost and no alert is ever sent.
