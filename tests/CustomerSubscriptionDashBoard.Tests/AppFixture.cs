@@ -1,6 +1,8 @@
 using CustomerSubscriptionDashBoard.Data;
 using CustomerSubscriptionDashBoard.Entities;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using System.Net.Http.Json;
 using System.Text.RegularExpressions;
@@ -12,6 +14,16 @@ namespace CustomerSubscriptionDashBoard.Tests;
 /// </summary>
 public class AppFixture : WebApplicationFactory<Program>
 {
+    // A database of the tests' own, new for each run, so the timers that run at start find no rows.
+    private const string Database = "Server=127.0.0.1;Port=3306;Database=dashboard_tests;User=dashboard;Password=dashboard";
+
+    public AppFixture()
+    {
+        new DBcontext(new DbContextOptionsBuilder<DBcontext>().UseMySql(Database, ServerVersion.AutoDetect(Database)).Options).Database.EnsureDeleted();
+    }
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder) => builder.UseSetting("ConnectionStrings:DefaultConnection", Database);
+
     public T Db<T>(Func<DBcontext, T> read)
     {
         using var scope = Services.CreateScope();
@@ -47,13 +59,14 @@ public class AppFixture : WebApplicationFactory<Program>
     /// <summary>
     /// Opens the form page for its antiforgery token, then posts the fields to the same address.
     /// </summary>
-    public static async Task<HttpResponseMessage> PostForm(HttpClient client, string url, Dictionary<string, string> fields, string? formUrl = null)
+    public static async Task<HttpResponseMessage> PostForm(HttpClient client, string url, Dictionary<string, string> fields)
     {
-        var page = await client.GetStringAsync(formUrl ?? url);
-        var token = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-        fields["__RequestVerificationToken"] = token;
+        fields["__RequestVerificationToken"] = Token(await client.GetStringAsync(url));
         return await client.PostAsync(url, new FormUrlEncodedContent(fields));
     }
+
+    public static string Token(string page) =>
+        Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
 
     /// <summary>
     /// The table row of a page that holds text, its tags and spaces dropped: "a|b|c|".

@@ -80,4 +80,21 @@ public class SubscriptionLogTests(AppFixture app)
 
         Assert.Equal(expected, total);
     }
+
+    [Fact]
+    public async Task CheckUsers_posts_each_phone_of_the_list_back_with_the_token()
+    {
+        const string api = "http://127.0.0.1:5100/checkusers";
+        app.AddService(checkUsersApi: api);
+        var stub = new HttpClient();
+        var phones = await stub.GetFromJsonAsync<List<Dictionary<string, string>>>(api);
+        var token = await stub.GetFromJsonAsync<string>(api + "/token");
+        var before = (await stub.GetFromJsonAsync<List<string>>("http://127.0.0.1:5100/recorded"))!.Count;
+
+        (await client.GetAsync("/SubscriptionLog/CheckUsers")).EnsureSuccessStatusCode();
+
+        var posted = (await stub.GetFromJsonAsync<List<string>>("http://127.0.0.1:5100/recorded"))!.Skip(before).ToList();
+        Assert.NotEmpty(phones!);
+        Assert.All(phones!, p => Assert.Contains($"checkusers {token} {p["phone"]}", posted));
+    }
 }
