@@ -10,7 +10,8 @@ using Microsoft.EntityFrameworkCore;
 var builder = WebApplication.CreateBuilder(args);
 
 var connectionString = builder.Configuration.GetConnectionString("DefaultConnection");
-builder.Services.AddDbContext<DBcontext>(options => options.UseMySql(connectionString, ServerVersion.AutoDetect(connectionString)));
+var serverVersion = ServerVersion.AutoDetect(connectionString);
+builder.Services.AddDbContext<DBcontext>(options => options.UseMySql(connectionString, serverVersion));
 builder.Services.AddIdentity<User, IdentityRole>().AddEntityFrameworkStores<DBcontext>();
 builder.Services.Configure<MailSettings>(builder.Configuration.GetSection("MailSettings"));
 builder.Services.Configure<SettingsHelper>(builder.Configuration.GetSection("SettingsHelper"));
