@@ -1,4 +1,6 @@
+using System.Net;
 using System.Net.Http.Json;
+using System.Text.RegularExpressions;
 using CustomerSubscriptionDashBoard.Entities;
 using Microsoft.EntityFrameworkCore;
 
@@ -141,14 +143,15 @@ public class ScreensTests(AppFixture app)
         var day = new DateTime(2025, 3, 10);
         app.Db(db =>
         {
-            foreach (var (date, total) in new[] { (day, 5), (day.AddDays(-1), 3), (day.AddMonths(-1), 4), (day.AddYears(-1), 100) })
+            foreach (var (date, total) in new[] { (day.AddHours(18), 5), (day.AddDays(-1), 3), (day.AddMonths(-1), 4), (day.AddYears(-1), 100) })
                 db.chargingServiceLogs.Add(new ChargingServiceLog { ServiceId = service.Id, Year = date.Year, Month = date.Month, Day = date.Day, TotalCharging = total, create_at = date });
             return db.SaveChanges();
         });
 
         var page = await client.GetStringAsync("/Charging/Index?date=2025-03-10");
         Assert.Equal($"{service.Name}|5|8|12|", AppFixture.Row(page, service.Name));
-        var logs = await client.GetStringAsync($"/Charging/ServiceCharging?serviceId={service.Id}&date=2025-03-10T23:00");
+        var link = Regex.Match(page, $"href=\"([^\"]*)\">{service.Name}<").Groups[1].Value;
+        var logs = await client.GetStringAsync(WebUtility.HtmlDecode(link));
         Assert.Contains("2025-3-9|3|", AppFixture.Row(logs, "2025-3-9"));
         Assert.Contains("2025-3-10|5|", AppFixture.Row(logs, "2025-3-10"));
         Assert.Contains("<h1>Subscription log</h1>", await client.GetStringAsync("/SubscriptionLog/Index"));
