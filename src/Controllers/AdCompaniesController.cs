@@ -10,6 +10,7 @@ using CustomerSubscriptionDashBoard.Entities;
 using CustomerSubscriptionDashBoard.DTOs.AdCompanyDTOs;
 using CustomerSubscriptionDashBoard.Services;
 using CustomerSubscriptionDashBoard.Models;
+using CustomerSubscriptionDashBoard.Helpers;
 using System.Web;
 
 namespace CustomerSubscriptionDashBoard.Controllers;
@@ -20,9 +21,11 @@ public class AdCompaniesController : Controller
     private readonly IAdCompanyService _service;
     private readonly IAdClickReportService _reportService;
     private readonly IHttpContextAccessor httpContextAccessor;
+    private readonly SecurityJwtHelper SecurityJwt;
 
-    public AdCompaniesController(DBcontext context, IAdCompanyService service,IHttpContextAccessor HttpContextAccessor, IAdClickReportService reportService)
+    public AdCompaniesController(DBcontext context, IAdCompanyService service,IHttpContextAccessor HttpContextAccessor, IAdClickReportService reportService, SecurityJwtHelper securityJwt)
     {
+        SecurityJwt = securityJwt;
         _context = context;
         _service = service;
         httpContextAccessor = HttpContextAccessor;
@@ -113,6 +116,10 @@ public class AdCompaniesController : Controller
     [ValidateAntiForgeryToken]
     public async Task<IActionResult> Create(CreateAdCompanyDTO adCompany)
     {
+        if (!ValidateToken())
+        {
+            return RedirectToAction("LogIn", "Users");
+        }
         if (ModelState.IsValid)
         {
             await _service.CreateCompany(adCompany);
@@ -124,6 +131,10 @@ public class AdCompaniesController : Controller
     // GET: AdCompanies/Edit/5
     public async Task<IActionResult> Edit(Guid? id)
     {
+        if (!ValidateToken())
+        {
+            return RedirectToAction("LogIn", "Users");
+        }
         if (id == null)
         {
             return NotFound();
@@ -144,6 +155,10 @@ public class AdCompaniesController : Controller
     [ValidateAntiForgeryToken]
     public async Task<IActionResult> Edit(Guid id, [Bind("Id,Name,Description,CallBackUrl,CreateDate,Params")] AdCompany adCompany)
     {
+        if (!ValidateToken())
+        {
+            return RedirectToAction("LogIn", "Users");
+        }
         if (id != adCompany.Id)
         {
             return NotFound();
@@ -175,6 +190,10 @@ public class AdCompaniesController : Controller
     // GET: AdCompanies/Delete/5
     public async Task<IActionResult> Delete(Guid? id)
     {
+        if (!ValidateToken())
+        {
+            return RedirectToAction("LogIn", "Users");
+        }
         if (id == null)
         {
             return NotFound();
@@ -195,6 +214,10 @@ public class AdCompaniesController : Controller
     [ValidateAntiForgeryToken]
     public async Task<IActionResult> DeleteConfirmed(Guid id)
     {
+        if (!ValidateToken())
+        {
+            return RedirectToAction("LogIn", "Users");
+        }
         var adCompany = await _context.AdCompany.FindAsync(id);
         if (adCompany != null)
         {
@@ -253,6 +276,10 @@ public class AdCompaniesController : Controller
     [HttpGet]
     public async Task<IActionResult> ReCaluclateDay(DateTime date)
     {
+        if (!ValidateToken())
+        {
+            return RedirectToAction("LogIn", "Users");
+        }
         await _reportService.CaluclateReport(date);
         return Ok("Done");
     }
@@ -268,7 +295,7 @@ public class AdCompaniesController : Controller
     private bool ValidateToken()
     {
         var token = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
-        if (token is null)
+        if (!SecurityJwt.IsValid(token))
         {
             return false;
         }

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CustomerSubscriptionDashBoard.DTOs.ChargingDTOs;
 using CustomerSubscriptionDashBoard.Entities;
+using CustomerSubscriptionDashBoard.Helpers;
 using CustomerSubscriptionDashBoard.Models;
 using CustomerSubscriptionDashBoard.Services;
 using Microsoft.AspNetCore.Http;
@@ -16,10 +17,12 @@ public class ChargingController : Controller
 
     private readonly DBcontext _context;
     private readonly IHttpContextAccessor httpContextAccessor;
+    private readonly SecurityJwtHelper SecurityJwt;
 
 
-    public ChargingController(DBcontext context, IHttpContextAccessor HttpContextAccessor)
+    public ChargingController(DBcontext context, IHttpContextAccessor HttpContextAccessor, SecurityJwtHelper securityJwt)
     {
+        SecurityJwt = securityJwt;
         _context = context;
         httpContextAccessor = HttpContextAccessor;
     }
@@ -63,6 +66,10 @@ public class ChargingController : Controller
 
     public async Task<IActionResult> ServiceCharging(Guid serviceId, DateTime? date, int startFrom = 5)
     {
+        if (!ValidateToken())
+        {
+            return RedirectToAction("LogIn", "Users");
+        }
         DateTime today = DateTime.Now;
         if (date != null)
         {
@@ -70,7 +77,7 @@ public class ChargingController : Controller
         }
 
         DateTime from = today.AddDays(-startFrom);
-        var chargingServiceLogs = _context.chargingServiceLogs.Where(c => c.ServiceId == serviceId && c.create_at >= from && c.create_at <= today).OrderBy(c => c.create_at).ToList();
+        var chargingServiceLogs = _context.chargingServiceLogs.Where(c => c.ServiceId == serviceId && c.create_at >= from && c.create_at < today.Date.AddDays(1)).OrderBy(c => c.create_at).ToList();
 
         ServiceChargingModel model = new ServiceChargingModel()
         {
@@ -86,7 +93,7 @@ public class ChargingController : Controller
     private bool ValidateToken()
     {
         var token = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
-        if (token is null)
+        if (!SecurityJwt.IsValid(token))
         {
             return false;
         }

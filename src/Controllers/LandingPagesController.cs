@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.EntityFrameworkCore;
 using CustomerSubscriptionDashBoard.Entities;
+using CustomerSubscriptionDashBoard.Helpers;
 
 namespace CustomerSubscriptionDashBoard.Controllers;
 
@@ -14,10 +15,12 @@ public class LandingPagesController : Controller
 {
     private readonly DBcontext _context;
     private readonly IHttpContextAccessor httpContextAccessor;
+    private readonly SecurityJwtHelper SecurityJwt;
 
 
-    public LandingPagesController(DBcontext context,IHttpContextAccessor HttpContextAccessor)
+    public LandingPagesController(DBcontext context,IHttpContextAccessor HttpContextAccessor, SecurityJwtHelper securityJwt)
     {
+        SecurityJwt = securityJwt;
         _context = context;       
         httpContextAccessor = HttpContextAccessor;
     }
@@ -73,13 +76,22 @@ public class LandingPagesController : Controller
     // For more details, see http://go.microsoft.com/fwlink/?LinkId=317598.
     [HttpPost]
     [ValidateAntiForgeryToken]
-    public async Task<IActionResult> Create([Bind("Id,ServiceId,URL")] LandingPage landingPage)
+    public async Task<IActionResult> Create([Bind("ServiceId,URL")] LandingPage landingPage)
     {
-        landingPage.LastUpdate = DateTime.UtcNow;
-        landingPage.IsActive = true;
-        _context.Add(landingPage);
-        await _context.SaveChangesAsync();
-        return RedirectToAction(nameof(Index));
+        if (!ValidateToken())
+        {
+            return RedirectToAction("LogIn", "Users");
+        }
+        if (ModelState.IsValid)
+        {
+            landingPage.LastUpdate = DateTime.UtcNow;
+            landingPage.IsActive = true;
+            _context.Add(landingPage);
+            await _context.SaveChangesAsync();
+            return RedirectToAction(nameof(Index));
+        }
+        ViewData["services"] = new SelectList(_context.Services, "Id", "Name");
+        return View(landingPage);
     }
 
     // GET: LandingPages/Edit/5
@@ -110,6 +122,10 @@ public class LandingPagesController : Controller
     [ValidateAntiForgeryToken]
     public async Task<IActionResult> Edit(int id, [Bind("Id,ServiceId,URL,LastUpdate,IsActive")] LandingPage landingPage)
     {
+        if (!ValidateToken())
+        {
+            return RedirectToAction("LogIn", "Users");
+        }
         if (id != landingPage.Id)
         {
             return NotFound();
@@ -141,6 +157,10 @@ public class LandingPagesController : Controller
     // GET: LandingPages/Delete/5
     public async Task<IActionResult> Delete(int? id)
     {
+        if (!ValidateToken())
+        {
+            return RedirectToAction("LogIn", "Users");
+        }
         if (id == null)
         {
             return NotFound();
@@ -161,6 +181,10 @@ public class LandingPagesController : Controller
     [ValidateAntiForgeryToken]
     public async Task<IActionResult> DeleteConfirmed(int id)
     {
+        if (!ValidateToken())
+        {
+            return RedirectToAction("LogIn", "Users");
+        }
         var landingPage = await _context.LandingPage.FindAsync(id);
         if (landingPage != null)
         {
@@ -180,7 +204,7 @@ public class LandingPagesController : Controller
     private bool ValidateToken()
     {
         var token = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
-        if (token is null)
+        if (!SecurityJwt.IsValid(token))
         {
             return false;
         }

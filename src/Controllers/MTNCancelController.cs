@@ -1,5 +1,6 @@
 using CustomerSubscriptionDashBoard.Entities;
 using CustomerSubscriptionDashBoard.GenericRepository;
+using CustomerSubscriptionDashBoard.Helpers;
 using CustomerSubscriptionDashBoard.Models;
 using CustomerSubscriptionDashBoard.Services;
 using Microsoft.AspNetCore.Authorization;
@@ -19,9 +20,11 @@ namespace CustomerSubscriptionDashBoard.Controllers
         private readonly IHttpContextAccessor httpContextAccessor;
         private readonly IGenericRepository<RenravelPushNotifyModel> Repo;
         private readonly IReportService reportService;
+        private readonly SecurityJwtHelper SecurityJwt;
 
-        public MTNCancelController(DBcontext context, ISubscriptionService Service, IHttpContextAccessor HttpContextAccessor, IReportService ReportService, IGenericRepository<RenravelPushNotifyModel> repo)
+        public MTNCancelController(DBcontext context, ISubscriptionService Service, IHttpContextAccessor HttpContextAccessor, IReportService ReportService, IGenericRepository<RenravelPushNotifyModel> repo, SecurityJwtHelper securityJwt)
         {
+            SecurityJwt = securityJwt;
             Repo = repo;
             service = Service;
             _context = context;
@@ -60,7 +63,7 @@ namespace CustomerSubscriptionDashBoard.Controllers
         {
             string authHeader = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
 
-            if (authHeader == null)
+            if (!SecurityJwt.IsValid(authHeader))
             {
 
                 return false;

@@ -2,6 +2,7 @@ using CustomerSubscriptionDashBoard.DTOs;
 using CustomerSubscriptionDashBoard.DTOs.LogDTOs;
 using CustomerSubscriptionDashBoard.Entities;
 using CustomerSubscriptionDashBoard.GenericRepository;
+using CustomerSubscriptionDashBoard.Helpers;
 using CustomerSubscriptionDashBoard.Models;
 using CustomerSubscriptionDashBoard.Services;
 using Microsoft.AspNetCore.Authorization;
@@ -18,8 +19,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         private readonly IHttpContextAccessor httpContextAccessor;
         private readonly IGenericRepository<RenravelPushNotifyModel> Repo;
         private readonly IReportService reportService;
-        public RenravelPushNotifyModelsController(DBcontext context, IHttpContextAccessor HttpContextAccessor, IReportService ReportService, IGenericRepository<RenravelPushNotifyModel> repo)
+        private readonly SecurityJwtHelper SecurityJwt;
+        public RenravelPushNotifyModelsController(DBcontext context, IHttpContextAccessor HttpContextAccessor, IReportService ReportService, IGenericRepository<RenravelPushNotifyModel> repo, SecurityJwtHelper securityJwt)
         {
+            SecurityJwt = securityJwt;
             Repo = repo;
             _context = context;
             httpContextAccessor = HttpContextAccessor;
@@ -51,6 +54,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         // GET: RenravelPushNotifyModels/Details/5
         public async Task<IActionResult> Details(int? id)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             if (id == null || _context.RenravelPushNotifyModels == null)
             {
                 return NotFound();
@@ -69,6 +76,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         // GET: RenravelPushNotifyModels/Create
         public IActionResult Create()
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             return View();
         }
 
@@ -79,6 +90,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> Create(zalbelioNotifyDTO request)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             RenravelPushNotifyModel renravelPushNotifyModel = request.getModel();
             _context.Add(renravelPushNotifyModel);
             await _context.SaveChangesAsync();
@@ -88,6 +103,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         // GET: RenravelPushNotifyModels/Edit/5
         public async Task<IActionResult> Edit(int? id)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             if (id == null || _context.RenravelPushNotifyModels == null)
             {
                 return NotFound();
@@ -108,6 +127,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> Edit(int id, [Bind("Id,msisdn,service_code,status,sub_date,expire_date,retry_date,createDate,ServiceId,amount,previous_subscribed,unsubscription,Day,Month,Year")] RenravelPushNotifyModel renravelPushNotifyModel)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             if (id != renravelPushNotifyModel.Id)
             {
                 return NotFound();
@@ -139,6 +162,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         // GET: RenravelPushNotifyModels/Delete/5
         public async Task<IActionResult> Delete(int? id)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             if (id == null || _context.RenravelPushNotifyModels == null)
             {
                 return NotFound();
@@ -159,6 +186,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> DeleteConfirmed(int id)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             if (_context.RenravelPushNotifyModels == null)
             {
                 return Problem("Entity set 'DBcontext.RenravelPushNotifyModels'  is null.");
@@ -191,6 +222,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [HttpGet]
         public async Task<IActionResult> ReCaluclateYear(int month)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             DateTime today = DateTime.Now;
             var checkDate = new DateTime(today.Year, month, 1);
             var endMonth = checkDate.AddMonths(1);
@@ -257,7 +292,7 @@ namespace CustomerSubscriptionDashBoard.Controllers
         private bool ValidateToken()
         {
             string token = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
-            if (token == null)
+            if (!SecurityJwt.IsValid(token))
             {
                 return false;
             }

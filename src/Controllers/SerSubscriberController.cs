@@ -1,4 +1,5 @@
 using CustomerSubscriptionDashBoard.Entities;
+using CustomerSubscriptionDashBoard.Helpers;
 using CustomerSubscriptionDashBoard.Services;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -11,9 +12,11 @@ namespace CustomerSubscriptionDashBoard.Controllers
         private readonly IHttpContextAccessor httpContextAccessor;
         private readonly ISubscriptionService service;
         private readonly ServiceSubscriberServices serSubService;
+        private readonly SecurityJwtHelper SecurityJwt;
 
-        public SerSubscriberController(IHttpContextAccessor HttpContextAccessor , ISubscriptionService subscriptionService, ServiceSubscriberServices _serSubService)
+        public SerSubscriberController(IHttpContextAccessor HttpContextAccessor , ISubscriptionService subscriptionService, ServiceSubscriberServices _serSubService, SecurityJwtHelper securityJwt)
         {
+            SecurityJwt = securityJwt;
             service = subscriptionService;
             serSubService = _serSubService;
             httpContextAccessor = HttpContextAccessor;
@@ -50,7 +53,7 @@ namespace CustomerSubscriptionDashBoard.Controllers
         {
             string authHeader = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
 
-            if (authHeader == null)
+            if (!SecurityJwt.IsValid(authHeader))
             {
 
                 return false;

@@ -1,6 +1,7 @@
 using CustomerSubscriptionDashBoard.DTOs;
 using CustomerSubscriptionDashBoard.Entities;
 using CustomerSubscriptionDashBoard.GenericRepository;
+using CustomerSubscriptionDashBoard.Helpers;
 using CustomerSubscriptionDashBoard.Models;
 using CustomerSubscriptionDashBoard.Services;
 using Microsoft.AspNetCore.Http;
@@ -14,9 +15,11 @@ namespace CustomerSubscriptionDashBoard.Controllers
         private readonly DBcontext _context;
         private readonly ISubscriptionService service;
         private readonly IHttpContextAccessor httpContextAccessor;
+        private readonly SecurityJwtHelper SecurityJwt;
 
-        public ServicesController(DBcontext context, ISubscriptionService Service, IHttpContextAccessor HttpContextAccessor)
+        public ServicesController(DBcontext context, ISubscriptionService Service, IHttpContextAccessor HttpContextAccessor, SecurityJwtHelper securityJwt)
         {
+            SecurityJwt = securityJwt;
             _context = context;
             service = Service;
             httpContextAccessor = HttpContextAccessor;
@@ -107,6 +110,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> Create(Service service)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
          
             
             service.CreatedDate = DateTime.Now;
@@ -146,6 +153,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> Edit(Guid id, [Bind("Id,Name,CreatedDate,UpdatedDate,dateLive,url,company,CheckUsersAPI")] Service service)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             if (id != service.Id)
             {
                 return NotFound();
@@ -177,6 +188,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
 
         public async Task<IActionResult> selectDay()
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
         
             var services = await _context.Services.ToListAsync();
             return View(new selectDay() { services = services});
@@ -184,6 +199,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
 
         public async Task<IActionResult> selectDayResult(selectDay request)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
 
             var data = await service.ServiceSubscribersInfoByDate(Guid.Parse(request.Id),request.date);
 
@@ -215,6 +234,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> DeleteConfirmed(Guid id)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             if (_context.Services == null)
             {
                 return Problem("Entity set 'DBcontext.Services'  is null.");
@@ -239,7 +262,7 @@ namespace CustomerSubscriptionDashBoard.Controllers
         {
             string authHeader = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
 
-            if (authHeader == null)
+            if (!SecurityJwt.IsValid(authHeader))
             {
 
                 return false;

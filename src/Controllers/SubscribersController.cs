@@ -1,6 +1,7 @@
 using CustomerSubscriptionDashBoard.DTOs;
 using CustomerSubscriptionDashBoard.Entities;
 using CustomerSubscriptionDashBoard.GenericRepository;
+using CustomerSubscriptionDashBoard.Helpers;
 using CustomerSubscriptionDashBoard.Services;
 using Microsoft.AspNetCore.Cors;
 using Microsoft.AspNetCore.Mvc;
@@ -13,9 +14,13 @@ namespace CustomerSubscriptionDashBoard.Controllers
         private readonly DBcontext _context;
         private readonly ServiceSubscriberServices _Service;
         private readonly IGenericRepository<Subscriber> Repo;
+        private readonly IHttpContextAccessor httpContextAccessor;
+        private readonly SecurityJwtHelper SecurityJwt;
 
-        public SubscribersController(DBcontext context, ServiceSubscriberServices service , IGenericRepository<Subscriber> repo)
+        public SubscribersController(DBcontext context, ServiceSubscriberServices service , IGenericRepository<Subscriber> repo, IHttpContextAccessor HttpContextAccessor, SecurityJwtHelper securityJwt)
         {
+            httpContextAccessor = HttpContextAccessor;
+            SecurityJwt = securityJwt;
             _Service = service;
             _context = context;
             Repo = repo;
@@ -23,6 +28,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
 
         public async Task<IActionResult> Index(int pageNumber = 1)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
 
             var data =  Repo.GetAll(pageSize: 10, pageNumber: pageNumber).Value;
             if (data.Count() == 0 && pageNumber != 1)
@@ -43,6 +52,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
 
         public async Task<IActionResult> Details(string id)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             if (id == null || _context.Subscribers == null)
             {
                 return NotFound();
@@ -59,6 +72,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
 
         public IActionResult Create()
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
 
             return View();
         }
@@ -67,6 +84,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> Create([Bind("phone,create_at")] Subscriber subscriber)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
         
             if (ModelState.IsValid)
             {
@@ -79,6 +100,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
 
         public async Task<IActionResult> Edit(string id)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
 
             if (id == null || _context.Subscribers == null)
             {
@@ -99,6 +124,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> Edit(string id, [Bind("phone,create_at")] Subscriber subscriber)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
         
             if (id != subscriber.phone)
             {
@@ -132,6 +161,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
 
         public async Task<IActionResult> Delete(string id)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             if (id == null || _context.Subscribers == null)
             {
                 return NotFound();
@@ -151,6 +184,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> DeleteConfirmed(string id)
         {
+            if (!ValidateToken())
+            {
+                return RedirectToAction("LogIn", "Users");
+            }
             if (_context.Subscribers == null)
             {
                 return Problem("Entity set 'DBcontext.Subscribers'  is null.");
@@ -168,6 +205,13 @@ namespace CustomerSubscriptionDashBoard.Controllers
         private bool SubscriberExists(string id)
         {
           return (_context.Subscribers?.Any(e => e.phone == id)).GetValueOrDefault();
+        }
+
+        private bool ValidateToken()
+        {
+            string authHeader = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
+
+            return SecurityJwt.IsValid(authHeader);
         }
     }
 }

@@ -19,9 +19,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         private readonly DBcontext _context;
         private readonly IConfiguration _configuration;
 
-        HttpClient client = new HttpClient();
-        public SubscriptionLogController(ISubscriptionService Service, IHttpContextAccessor accessor, DBcontext context, IConfiguration configuration)
+        readonly HttpClient client;
+        public SubscriptionLogController(ISubscriptionService Service, IHttpContextAccessor accessor, DBcontext context, IConfiguration configuration, HttpClient _httpClient)
         {
+            client = _httpClient;
             httpContextAccessor = accessor;
             service = Service;
             _context = context;

@@ -68,6 +68,10 @@ namespace CustomerSubscriptionDashBoard.Controllers
         // create new user
         public ActionResult Create()
         {
+            // The first user is made before anybody can log in; the others by a logged-in user.
+            if (UserManager.Users.Any() && !ValidateToken())
+                return RedirectToAction("LogIn", "Users");
+
             return View();
         }
 
@@ -76,6 +80,9 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [ValidateAntiForgeryToken]
         public async Task<ActionResult> Create(UserModel model)
         {
+            if (await UserManager.Users.AnyAsync() && !ValidateToken())
+                return RedirectToAction("LogIn", "Users");
+
             var userEntity = model.GetEntity();
 
             try

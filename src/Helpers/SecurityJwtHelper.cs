@@ -40,5 +40,20 @@ namespace CustomerSubscriptionDashBoard.Helpers
             }, out _);
             return principal.FindFirst(ClaimTypes.NameIdentifier)?.Value;
         }
+
+        /// <summary>
+        /// Whether the token is a valid, unexpired token of this helper's that names a user.
+        /// </summary>
+        public bool IsValid(string? token)
+        {
+            try
+            {
+                return token != null && GetUserIdByAccessToken(token) != null;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
     }
 }

@@ -42,17 +42,41 @@ public class AppFixture : WebApplicationFactory<Program>
         return service;
     }
 
+    private HttpClient? firstUser;
+
     /// <summary>
-    /// A client that made a user through Users/Create and logged in through Users/LogIn.
+    /// A client logged in through Users/LogIn as a new user.
     /// </summary>
     public async Task<HttpClient> LoggedInClient()
     {
         var client = CreateClient();
-        var name = "user" + Guid.NewGuid().ToString("N")[..8];
-        await PostForm(client, "/Users/Create", new() { ["UserName"] = name, ["Password"] = Password });
-        await PostForm(client, "/Users/LogIn", new() { ["UserName"] = name, ["Password"] = Password });
+        await LogIn(client, await CreateUser());
         return client;
     }
+
+    /// <summary>
+    /// A new user made through Users/Create: the first one with no login, the others by that first user.
+    /// </summary>
+    public async Task<string> CreateUser()
+    {
+        if (firstUser == null)
+        {
+            var client = CreateClient();
+            await LogIn(client, await CreateUser(client));
+            firstUser = client;
+        }
+        return await CreateUser(firstUser);
+    }
+
+    public static async Task<string> CreateUser(HttpClient client)
+    {
+        var name = "user" + Guid.NewGuid().ToString("N")[..8];
+        await PostForm(client, "/Users/Create", new() { ["UserName"] = name, ["Password"] = Password });
+        return name;
+    }
+
+    public static Task<HttpResponseMessage> LogIn(HttpClient client, string name) =>
+        PostForm(client, "/Users/LogIn", new() { ["UserName"] = name, ["Password"] = Password });
 
     public const string Password = "Secret-123";
 

@@ -36,6 +36,11 @@ public class LandingPagesTests(AppFixture app)
         Assert.Matches("<input required [^>]*name=\"URL\"", await client.GetStringAsync("/LandingPages/Create"));
         await AppFixture.PostForm(client, "/LandingPages/Create", new() { ["ServiceId"] = service.Id.ToString(), ["URL"] = url });
         var page = app.Db(db => db.LandingPage.Single(p => p.URL == url));
+        var again = await AppFixture.PostForm(client, "/LandingPages/Create", new() { ["Id"] = page.Id.ToString(), ["ServiceId"] = service.Id.ToString(), ["URL"] = url + "y" });
+        Assert.Equal(System.Net.HttpStatusCode.OK, again.StatusCode);
+        Assert.Equal(url, app.Db(db => db.LandingPage.Single(p => p.Id == page.Id)).URL);
+        var noUrl = await AppFixture.PostForm(client, "/LandingPages/Create", new() { ["ServiceId"] = service.Id.ToString(), ["URL"] = "" });
+        Assert.Contains("The URL field is required.", await noUrl.Content.ReadAsStringAsync());
         Assert.StartsWith($"{url}|{service.Name}|True|", AppFixture.Row(await client.GetStringAsync("/LandingPages/Index"), url));
 
         var fields = new Dictionary<string, string>

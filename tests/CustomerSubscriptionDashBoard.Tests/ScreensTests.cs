@@ -162,5 +162,33 @@ public class ScreensTests(AppFixture app)
     {
         var page = await app.CreateClient().GetStringAsync("/Services/Index");
         Assert.Contains("<h1>Log in</h1>", page);
+        var forged = app.CreateClient(new() { HandleCookies = false });
+        forged.DefaultRequestHeaders.Add("Cookie", "X-Access-Token=any-value");
+        foreach (var screen in new[] { "Services/Index", "SerSubscriber/Index", "MTNCancel/Index", "Subscribers/Index", "Charging/Index",
+            "Charging/ServiceCharging", "AdCompanies/Index", "LandingPages/Index", "RenravelPushNotifyModels/Index" })
+            Assert.Contains("<h1>Log in</h1>", await forged.GetStringAsync("/" + screen));
+    }
+
+    [Fact]
+    public async Task Forms_posted_without_login_change_nothing()
+    {
+        var service = app.AddService(telecomCompany.Renravel);
+        var phone = AppFixture.NewPhone();
+        await app.Subscribe(phone, service.Id, true);
+        var partner = new AdCompany { Id = Guid.NewGuid(), Name = "partner", CreateDate = DateTime.Now };
+        var page = new LandingPage { ServiceId = service.Id, URL = "http://127.0.0.1:5100/checkusers", IsActive = true };
+        var notification = new Models.RenravelPushNotifyModel { msisdn = "249911000011", service_code = "Q1", status = "1", sub_date = DateTime.Now, expire_date = "", retry_date = "", unsubscription = false, ServiceId = service.Id };
+        app.Db(db => { db.AdCompany.Add(partner); db.LandingPage.Add(page); db.RenravelPushNotifyModels.Add(notification); return db.SaveChanges(); });
+        var anonymous = app.CreateClient();
+        var name = "svc-" + Guid.NewGuid().ToString("N")[..8];
+
+        await AppFixture.PostForm(anonymous, "/Services/Create", new() { ["Name"] = name, ["dateLive"] = "2026-01-01T00:00", ["url"] = "http://127.0.0.1/", ["company"] = "1" });
+        foreach (var delete in new[] { $"Services/Delete/{service.Id}", $"Subscribers/Delete/{phone}", $"AdCompanies/Delete/{partner.Id}",
+            $"LandingPages/Delete/{page.Id}", $"RenravelPushNotifyModels/Delete/{notification.Id}" })
+            await AppFixture.PostForm(anonymous, "/" + delete, []);
+
+        Assert.False(app.Db(db => db.Services.Any(s => s.Name == name)));
+        Assert.True(app.Db(db => db.Services.Any(s => s.Id == service.Id) && db.Subscribers.Any(s => s.phone == phone) && db.AdCompany.Any(a => a.Id == partner.Id)
+            && db.LandingPage.Any(p => p.Id == page.Id) && db.RenravelPushNotifyModels.Any(n => n.Id == notification.Id)));
     }
 }

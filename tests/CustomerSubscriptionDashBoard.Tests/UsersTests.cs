@@ -8,11 +8,9 @@ public class UsersTests(AppFixture app)
     [Fact]
     public async Task Created_user_logs_in_with_typed_password_and_sees_menu()
     {
-        var client = app.CreateClient();
-        var name = "user" + Guid.NewGuid().ToString("N")[..8];
-        await AppFixture.PostForm(client, "/Users/Create", new() { ["UserName"] = name, ["Password"] = AppFixture.Password });
+        var name = await app.CreateUser();
 
-        var login = await AppFixture.PostForm(client, "/Users/LogIn", new() { ["UserName"] = name, ["Password"] = AppFixture.Password });
+        var login = await AppFixture.LogIn(app.CreateClient(), name);
 
         Assert.Contains("/Users/MainPage", login.RequestMessage!.RequestUri!.AbsolutePath, StringComparison.OrdinalIgnoreCase);
         var menu = await login.Content.ReadAsStringAsync();
@@ -24,9 +22,7 @@ public class UsersTests(AppFixture app)
     public async Task Wrong_password_gives_login_form_and_no_token()
     {
         var client = app.CreateClient(new() { HandleCookies = false });
-        var name = "user" + Guid.NewGuid().ToString("N")[..8];
-        var cookies = app.CreateClient();
-        await AppFixture.PostForm(cookies, "/Users/Create", new() { ["UserName"] = name, ["Password"] = AppFixture.Password });
+        var name = await app.CreateUser();
 
         var login = await client.PostAsync("/Users/LogIn", new FormUrlEncodedContent(new Dictionary<string, string>
         {
@@ -39,9 +35,15 @@ public class UsersTests(AppFixture app)
     }
 
     [Fact]
-    public async Task MainPage_without_login_gives_login_form()
+    public async Task MainPage_and_a_second_user_without_login_give_login_form()
     {
-        var response = await app.CreateClient().GetAsync("/Users/MainPage");
+        await app.CreateUser();
+        var client = app.CreateClient();
+        var response = await client.GetAsync("/Users/MainPage");
         Assert.Contains("<h1>Log in</h1>", await response.Content.ReadAsStringAsync());
+
+        var name = await AppFixture.CreateUser(client);
+        Assert.Contains("<h1>Log in</h1>", await (await AppFixture.LogIn(client, name)).Content.ReadAsStringAsync());
+        Assert.False(app.Db(db => db.Users.Any(u => u.UserName == name)));
     }
 }
