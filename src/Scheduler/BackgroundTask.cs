@@ -12,7 +12,7 @@ namespace CustomerSubscriptionDashBoard.Scheduler
         {   
             return Task.Run(() =>
             {
-                logfile(DateTime.Now);
+                return logfile(DateTime.Now);
             });
         }
 
@@ -20,14 +20,14 @@ namespace CustomerSubscriptionDashBoard.Scheduler
         /// Re-reads appsettings.json on every run, so edits to LogFile settings apply on the next
         /// firing without a restart.
         /// </summary>
-        public void logfile(DateTime time)
+        public Task logfile(DateTime time)
         {
             // Create config builder
             var builder = new ConfigurationBuilder().AddJsonFile("appsettings.json", optional: false);
             // Build the config object
             IConfiguration Configuration = builder.Build();
             TaskService taskService = new TaskService(Configuration);
-            taskService.startAPI();
+            return taskService.startAPI();
         }
     }
 }

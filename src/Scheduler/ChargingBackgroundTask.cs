@@ -12,7 +12,7 @@ namespace CustomerSubscriptionDashBoard.Scheduler
         {
             return Task.Run(() =>
             {
-                logfile(DateTime.Now);
+                return logfile(DateTime.Now);
             });
         }
 
@@ -20,14 +20,14 @@ namespace CustomerSubscriptionDashBoard.Scheduler
         /// appsettings.json must exist in the working directory; optional is false, so a missing
         /// file throws here.
         /// </summary>
-        public void logfile(DateTime time)
+        public Task logfile(DateTime time)
         {
             // Create config builder
             var builder = new ConfigurationBuilder().AddJsonFile("appsettings.json", optional: false);
             // Build the config object
             IConfiguration Configuration = builder.Build();
             TaskService taskService = new TaskService(Configuration);
-            taskService.ChargingAPI();
+            return taskService.ChargingAPI();
         }
     }
 }

@@ -38,9 +38,9 @@ namespace CustomerSubscriptionDashBoard.Scheduler
         }
 
         /// <summary>
-        /// Monthly refresh: logs start, the URL from LogFile:URL, then done.
+        /// Monthly refresh: logs start, the URL from LogFile:URL, then done once the answer arrives.
         /// </summary>
-        public async void startAPI()
+        public async Task startAPI()
         {
             start();
             var Url = _configuration.GetValue<string>("LogFile:URL");
@@ -52,7 +52,7 @@ namespace CustomerSubscriptionDashBoard.Scheduler
                 sw.WriteLine(DateTime.Now.ToString() + "  "+ Url);
                 sw.Close();
             }
-            client.GetAsync(Url);
+            await client.GetAsync(Url);
 
             log();
         }
@@ -60,7 +60,7 @@ namespace CustomerSubscriptionDashBoard.Scheduler
         /// <summary>
         /// Daily charging: same log sequence as the refresh, using LogFile:ChargingURL.
         /// </summary>
-        public async void ChargingAPI()
+        public async Task ChargingAPI()
         {
             start();
             var Url = _configuration.GetValue<string>("LogFile:ChargingURL");
