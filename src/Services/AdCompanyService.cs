@@ -75,10 +75,10 @@ namespace CustomerSubscriptionDashBoard.Services
 
         public async Task ConfirmAdClick(RequestConfirmAdClickDTO requestConfirmAdClickDTO)
         {
-            // An unknown click id is ignored without any error, and nothing is sent to the
-            // partner.
+            // An unknown click id, or a click already Done, is ignored without any error, and
+            // nothing is sent to the partner.
             var entity= _RepoClick.GetAll(c => c.ClickId == requestConfirmAdClickDTO.clickId).Value.FirstOrDefault();
-            if (entity == null)
+            if (entity == null || entity.Status == ClickStatus.Done)
             {
                 return;
             }

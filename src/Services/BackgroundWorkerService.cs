@@ -10,6 +10,7 @@ namespace CustomerSubscriptionDashBoard.Services
         private readonly ILogger<BackgroundJobsService> _Logger;
         private Timer timerEveryTenMin;
         private Timer timerEveryNinetyMin;
+        private DateTime lastRun = DateTime.Now;
 
         public BackgroundJobsService(IServiceScopeFactory scopeFactory, ILogger<BackgroundJobsService> logger)
         {
@@ -27,31 +28,54 @@ namespace CustomerSubscriptionDashBoard.Services
             return Task.CompletedTask;
         }
         /// <summary>
-        /// This is async void because it is a timer callback, so an exception thrown here is not
-        /// observed by any caller.
+        /// This is async void because it is a timer callback, and no caller observes what it
+        /// throws, so it logs that itself; an exception left to escape would end the process.
         /// </summary>
         public async void refershDayTotal(object state)
         {
-            // Each service is resolved from its own scope, so each job works with its own
-            // instances.
-            using var scope = scopeFactory.CreateScope();
-            using var scope2 = scopeFactory.CreateScope();
-            using var scope3 = scopeFactory.CreateScope();
-            //Services excecuted
-            var reportService = scope.ServiceProvider.GetRequiredService<IReportService>();
-            var reportClickService = scope3.ServiceProvider.GetRequiredService<IAdClickReportService>();
-            // The subscription report runs first, then the click report, and the landing page
-            // check comes last. Each step starts only after the one before it has finished.
-            await reportService.CaluclateReport(DateTime.Now);
-            await reportClickService.CaluclateReport(DateTime.Now);
-            var landingService = scope2.ServiceProvider.GetRequiredService<ILandingPageService>();
-            await landingService.CheckLandingPage();
+            try
+            {
+                // Each service is resolved from its own scope, so each job works with its own
+                // instances.
+                using var scope = scopeFactory.CreateScope();
+                using var scope2 = scopeFactory.CreateScope();
+                using var scope3 = scopeFactory.CreateScope();
+                //Services excecuted
+                var reportService = scope.ServiceProvider.GetRequiredService<IReportService>();
+                var reportClickService = scope3.ServiceProvider.GetRequiredService<IAdClickReportService>();
+                // The first run of a new day also recomputes the day of the run before it, so what
+                // came after that run, in the last minutes before midnight, counts in its day.
+                var now = DateTime.Now;
+                if (lastRun.Date != now.Date)
+                {
+                    await reportService.CaluclateReport(lastRun);
+                    await reportClickService.CaluclateReport(lastRun);
+                }
+                lastRun = now;
+                // The subscription report runs first, then the click report, and the landing page
+                // check comes last. Each step starts only after the one before it has finished.
+                await reportService.CaluclateReport(now);
+                await reportClickService.CaluclateReport(now);
+                var landingService = scope2.ServiceProvider.GetRequiredService<ILandingPageService>();
+                await landingService.CheckLandingPage();
+            }
+            catch (Exception ex)
+            {
+                _Logger.LogError(ex, "The reports and landing page check failed");
+            }
         }
         public async void refershHourTotal(object state)
         {
-            using var scope = scopeFactory.CreateScope();
-            var landingService = scope.ServiceProvider.GetRequiredService<ILandingPageService>();
-            await landingService.SendEmailDownPages();
+            try
+            {
+                using var scope = scopeFactory.CreateScope();
+                var landingService = scope.ServiceProvider.GetRequiredService<ILandingPageService>();
+                await landingService.SendEmailDownPages();
+            }
+            catch (Exception ex)
+            {
+                _Logger.LogError(ex, "The mail of the landing pages that are down failed");
+            }
         }
         public Task StopAsync(CancellationToken cancellationToken)
         {

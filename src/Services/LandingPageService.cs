@@ -150,9 +150,9 @@ namespace CustomerSubscriptionDashBoard.Services
             sb.Append(@"<p style=""line-height: 1; text-align: center;""> </p>");
             sb.Append(@"<p style=""text-align: center;""><br></p>");
             sb.Append(@"<br>");
-            sb.Append($"<p style=\"\"line-height: 1; text-align: center;\"\">landing page of service {page.Service.Name}</p>");
-            sb.Append($"<p style=\"\"line-height: 1; text-align: center;\"\">landing page url {page.URL}</p>");
-            sb.Append($"<p style=\"\"line-height: 1; text-align: center;\"\">failed at:{page.LastUpdate.ToString()}</p>");
+            sb.Append($"<p style=\"line-height: 1; text-align: center;\">landing page of service {page.Service.Name}</p>");
+            sb.Append($"<p style=\"line-height: 1; text-align: center;\">landing page url {page.URL}</p>");
+            sb.Append($"<p style=\"line-height: 1; text-align: center;\">failed at:{page.LastUpdate.ToString()}</p>");
             sb.Append(@"<br>");
             sb.Append(@"<br>");
             sb.Append(@"<br>");
@@ -172,9 +172,9 @@ namespace CustomerSubscriptionDashBoard.Services
             foreach (var page in pages)
             {
                 sb.Append(@"<br>");
-                sb.Append($"<p style=\"\"line-height: 1; text-align: center;\"\">landing page of service {page.Service.Name}</p>");
-                sb.Append($"<p style=\"\"line-height: 1; text-align: center;\"\">landing page url {page.URL}</p>");
-                sb.Append($"<p style=\"\"line-height: 1; text-align: center;\"\">failed at:{page.LastUpdate.ToString()}</p>");
+                sb.Append($"<p style=\"line-height: 1; text-align: center;\">landing page of service {page.Service.Name}</p>");
+                sb.Append($"<p style=\"line-height: 1; text-align: center;\">landing page url {page.URL}</p>");
+                sb.Append($"<p style=\"line-height: 1; text-align: center;\">failed at:{page.LastUpdate.ToString()}</p>");
                 sb.Append(@"<br>");
                 sb.Append(@"<br>");
                 sb.Append(@"<br>");

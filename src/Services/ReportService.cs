@@ -101,6 +101,8 @@ namespace CustomerSubscriptionDashBoard.Services
                 // Month and year totals are sums over the stored daily rows, e.g. daily Totals 10,
                 // 12 and 8 in one month give totalMonth 30.
                 RenravelServiceReport report = _Repo.GetAll(c => c.Day == day.Day && c.Month == day.Month && c.Year == day.Year&& c.ServiceId==service.Id).Value.FirstOrDefault();
+                // A service with no stored row for the day, such as one added since, is left out.
+                if (report == null) continue;
                 NotifyTotalDTO r = new NotifyTotalDTO()
                 {
                     service = service,

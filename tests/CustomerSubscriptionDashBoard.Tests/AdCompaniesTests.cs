@@ -56,7 +56,7 @@ public class AdCompaniesTests(AppFixture app)
     }
 
     [Fact]
-    public async Task Confirmed_click_is_Done_on_2xx_callback_and_stays_Confirm_otherwise()
+    public async Task Confirmed_click_is_Done_on_2xx_callback_once_and_stays_Confirm_otherwise()
     {
         var client = await app.LoggedInClient();
         var service = app.AddService();
@@ -69,12 +69,13 @@ public class AdCompaniesTests(AppFixture app)
 
         await Confirm(done, service, "249911000001");
         await Confirm(failed, service, "249911000002");
+        await Confirm(done, service, "249911000001");
 
         Assert.Equal(ClickStatus.Done, app.Db(db => db.AdCompanyClicks.Single(c => c.ClickId == done)).Status);
         var unconfirmed = app.Db(db => db.AdCompanyClicks.Single(c => c.ClickId == failed));
         Assert.Equal((ClickStatus.Confirm, "249911000002"), (unconfirmed.Status, unconfirmed.PhoneNumber));
         var recorded = await new HttpClient().GetFromJsonAsync<string[]>("http://127.0.0.1:5100/recorded");
-        Assert.Contains($"callback ?click_id={done}", recorded!);
+        Assert.Single(recorded!, $"callback ?click_id={done}");
     }
 
     [Fact]

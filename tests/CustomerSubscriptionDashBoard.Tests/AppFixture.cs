@@ -4,7 +4,9 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using System.Collections.Concurrent;
 using System.Net.Http.Json;
+using Microsoft.Extensions.Logging;
 using System.Text.RegularExpressions;
 
 namespace CustomerSubscriptionDashBoard.Tests;
@@ -22,7 +24,25 @@ public class AppFixture : WebApplicationFactory<Program>
         new DBcontext(new DbContextOptionsBuilder<DBcontext>().UseMySql(Database, ServerVersion.AutoDetect(Database)).Options).Database.EnsureDeleted();
     }
 
-    protected override void ConfigureWebHost(IWebHostBuilder builder) => builder.UseSetting("ConnectionStrings:DefaultConnection", Database);
+    protected override void ConfigureWebHost(IWebHostBuilder builder) => builder.UseSetting("ConnectionStrings:DefaultConnection", Database)
+        .ConfigureLogging(logging => logging.AddProvider(new ErrorLog(Errors)));
+
+    /// <summary>
+    /// The exceptions that the program logged as errors.
+    /// </summary>
+    public readonly ConcurrentQueue<Exception> Errors = new();
+
+    private sealed class ErrorLog(ConcurrentQueue<Exception> errors) : ILoggerProvider, ILogger
+    {
+        public ILogger CreateLogger(string category) => this;
+        public IDisposable? BeginScope<TState>(TState state) where TState : notnull => null;
+        public bool IsEnabled(LogLevel level) => level >= LogLevel.Error;
+        public void Log<TState>(LogLevel level, EventId id, TState state, Exception? exception, Func<TState, Exception?, string> formatter)
+        {
+            if (exception != null && IsEnabled(level)) errors.Enqueue(exception);
+        }
+        public void Dispose() { }
+    }
 
     public T Db<T>(Func<DBcontext, T> read)
     {

@@ -1,7 +1,10 @@
 using System.Net.Http.Json;
 using System.Text.Json;
 using CustomerSubscriptionDashBoard.Services;
+using CustomerSubscriptionDashBoard.Entities;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 
 namespace CustomerSubscriptionDashBoard.Tests;
 
@@ -82,5 +85,28 @@ public class LandingPagesTests(AppFixture app)
         var before = (await Mails("List of LANDING PAGE DOWN")).Count;
         await Run(s => s.SendEmailDownPages());
         Assert.Equal(before + 5, (await Mails("List of LANDING PAGE DOWN")).Count);
+    }
+
+    [Fact]
+    public async Task Ten_minute_run_that_throws_is_logged_and_the_program_goes_on()
+    {
+        var client = await app.LoggedInClient();
+        var service = app.AddService(telecomCompany.Renravel);
+        // A notification whose sub_date was cleared through its Edit form: the day's report throws on it.
+        var cleared = new Models.RenravelPushNotifyModel { msisdn = "249911000012", service_code = "Q1", status = "1", expire_date = "", retry_date = "", unsubscription = false,
+            ServiceId = service.Id, createDate = DateTime.Now, Day = DateTime.Now.Day, Month = DateTime.Now.Month, Year = DateTime.Now.Year };
+        app.Db(db => { db.RenravelPushNotifyModels.Add(cleared); return db.SaveChanges(); });
+        try
+        {
+            app.Services.GetServices<IHostedService>().OfType<BackgroundJobsService>().Single().refershDayTotal(null!);
+            for (var i = 0; i < 100 && !app.Errors.Any(e => e is InvalidOperationException); i++) await Task.Delay(100);
+
+            Assert.Contains(app.Errors, e => e is InvalidOperationException);
+            Assert.Contains("<h1>Main menu</h1>", await client.GetStringAsync("/Users/MainPage"));
+        }
+        finally
+        {
+            app.Db(db => db.RenravelPushNotifyModels.Where(n => n.Id == cleared.Id).ExecuteDelete());
+        }
     }
 }

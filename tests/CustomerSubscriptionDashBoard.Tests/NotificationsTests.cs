@@ -37,6 +37,10 @@ public class NotificationsTests(AppFixture app)
         (await client.GetAsync($"/RenravelPushNotifyModels/ReCaluclateYear?month={DateTime.Now.Month}")).EnsureSuccessStatusCode();
         var totals = await client.GetStringAsync($"/RenravelPushNotifyModels/TotalByDate?date={DateTime.Now:yyyy-MM-dd}");
         Assert.Equal($"{service.Name}|2|5.5|2|1|2|5.5|2|5.5|", AppFixture.Row(totals, service.Name));
+        var added = app.AddService(telecomCompany.Renravel);
+        var later = await client.GetStringAsync($"/RenravelPushNotifyModels/TotalByDate?date={DateTime.Now:yyyy-MM-dd}");
+        Assert.Contains(service.Name, later);
+        Assert.DoesNotContain(added.Name, later);
         Assert.Equal(System.Net.HttpStatusCode.OK, (await client.GetAsync("/RenravelPushNotifyModels/GetReport")).StatusCode);
     }
 
