@@ -280,7 +280,7 @@ public class AdCompaniesController : Controller
         {
             return RedirectToAction("LogIn", "Users");
         }
-        await _reportService.CaluclateReport(date);
+        await _reportService.CalculateReport(date);
         return Ok("Done");
     }
 

@@ -231,7 +231,7 @@ namespace CustomerSubscriptionDashBoard.Controllers
             var endMonth = checkDate.AddMonths(1);
             while (checkDate < endMonth && checkDate < today)
             {
-                await reportService.CaluclateReport(checkDate);
+                await reportService.CalculateReport(checkDate);
                 checkDate = checkDate.AddDays(1);
             }
 

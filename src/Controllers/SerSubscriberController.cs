@@ -51,9 +51,9 @@ namespace CustomerSubscriptionDashBoard.Controllers
         }
         private bool ValidateToken()
         {
-            string authHeader = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
+            string token = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
 
-            if (!SecurityJwt.IsValid(authHeader))
+            if (!SecurityJwt.IsValid(token))
             {
 
                 return false;

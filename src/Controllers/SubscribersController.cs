@@ -209,9 +209,9 @@ namespace CustomerSubscriptionDashBoard.Controllers
 
         private bool ValidateToken()
         {
-            string authHeader = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
+            string token = httpContextAccessor.HttpContext.Request.Cookies["X-Access-Token"];
 
-            return SecurityJwt.IsValid(authHeader);
+            return SecurityJwt.IsValid(token);
         }
     }
 }

@@ -131,7 +131,7 @@ namespace CustomerSubscriptionDashBoard.Controllers
             List<Service> services = _context.Services.ToList();
             foreach (Service service in services)
             {
-                await Calulate(service);
+                await Calculate(service);
                 string logPath = _configuration.GetValue<string>("LogFile:Path");
                 using (StreamWriter writer = new StreamWriter(logPath, append: true))
                 {
@@ -144,7 +144,7 @@ namespace CustomerSubscriptionDashBoard.Controllers
         }
 
 
-        private async Task Calulate(Service service)
+        private async Task Calculate(Service service)
         {
             int CurrentNumbers = _context.ServiceSubscribers.Where(ss => ss.ServiceId == service.Id && ss.IsSubscribed == true).Count();
             ServiceLogDTO LogRequest = new ServiceLogDTO

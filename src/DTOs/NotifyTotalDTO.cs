@@ -13,7 +13,7 @@ namespace CustomerSubscriptionDashBoard.DTOs
         public int totalYear { get; set; }
         public decimal totalPriceYear { get; set; }
         public int totalNew { get; set; }
-        public int totalUnSupbscription { get; set; }
+        public int totalUnsubscription { get; set; }
         public DateTime? updateDate { get; set; }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace CustomerSubscriptionDashBoard.DTOs
             {
                 Total = totalDay,
                 TotalAmount = totalPriceDay,
-                TotalUnsub = totalUnSupbscription,
+                TotalUnsub = totalUnsubscription,
                 TotalNew = totalNew,
                 ServiceId = service.Id,
                 Day = date.Day,

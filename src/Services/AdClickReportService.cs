@@ -29,7 +29,7 @@ namespace CustomerSubscriptionDashBoard.Services
         /// pair. Running it again for the same day overwrites the earlier row rather than adding
         /// one.
         /// </summary>
-        public async Task CaluclateReport(DateTime date)
+        public async Task CalculateReport(DateTime date)
         {
             var Services = _RepoSer.GetAll().Value.ToList();
             foreach (var service in Services)

@@ -23,15 +23,15 @@ namespace CustomerSubscriptionDashBoard.Services
 
             // Both timers fire once straight away at startup and then repeat. One runs every 10
             // minutes and the other every 90 minutes.
-            timerEveryTenMin = new Timer(refershDayTotal, null, TimeSpan.Zero, TimeSpan.FromMinutes(10));
-            timerEveryNinetyMin = new Timer(refershHourTotal, null, TimeSpan.Zero, TimeSpan.FromMinutes(90));
+            timerEveryTenMin = new Timer(refreshDayTotal, null, TimeSpan.Zero, TimeSpan.FromMinutes(10));
+            timerEveryNinetyMin = new Timer(sendEmailDownPages, null, TimeSpan.Zero, TimeSpan.FromMinutes(90));
             return Task.CompletedTask;
         }
         /// <summary>
         /// This is async void because it is a timer callback, and no caller observes what it
         /// throws, so it logs that itself; an exception left to escape would end the process.
         /// </summary>
-        public async void refershDayTotal(object state)
+        public async void refreshDayTotal(object state)
         {
             try
             {
@@ -48,14 +48,14 @@ namespace CustomerSubscriptionDashBoard.Services
                 var now = DateTime.Now;
                 if (lastRun.Date != now.Date)
                 {
-                    await reportService.CaluclateReport(lastRun);
-                    await reportClickService.CaluclateReport(lastRun);
+                    await reportService.CalculateReport(lastRun);
+                    await reportClickService.CalculateReport(lastRun);
                 }
                 lastRun = now;
                 // The subscription report runs first, then the click report, and the landing page
                 // check comes last. Each step starts only after the one before it has finished.
-                await reportService.CaluclateReport(now);
-                await reportClickService.CaluclateReport(now);
+                await reportService.CalculateReport(now);
+                await reportClickService.CalculateReport(now);
                 var landingService = scope2.ServiceProvider.GetRequiredService<ILandingPageService>();
                 await landingService.CheckLandingPage();
             }
@@ -64,7 +64,7 @@ namespace CustomerSubscriptionDashBoard.Services
                 _Logger.LogError(ex, "The reports and landing page check failed");
             }
         }
-        public async void refershHourTotal(object state)
+        public async void sendEmailDownPages(object state)
         {
             try
             {

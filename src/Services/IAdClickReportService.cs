@@ -4,7 +4,7 @@ namespace CustomerSubscriptionDashBoard.Services
 {
     public interface IAdClickReportService
     {
-        public Task CaluclateReport(DateTime date);
+        public Task CalculateReport(DateTime date);
 
         public Task<List<TotalAdClickDTO>> GetReports(DateTime day);
     }

@@ -4,7 +4,7 @@ namespace CustomerSubscriptionDashBoard.Services
 {
     public interface IReportService
     {
-        public Task CaluclateReport(DateTime date);
+        public Task CalculateReport(DateTime date);
 
         public Task<List<NotifyTotalDTO>> GetReports(DateTime day);
     }

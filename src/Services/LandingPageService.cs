@@ -8,8 +8,8 @@ namespace CustomerSubscriptionDashBoard.Services
 {
     public class LandingPageService: ILandingPageService
     {
-        private readonly IGenericRepository<LandingPage> _Repe;
-        private readonly IGenericRepository<LandingPageLog> _RepeLog;
+        private readonly IGenericRepository<LandingPage> _Repo;
+        private readonly IGenericRepository<LandingPageLog> _RepoLog;
         private readonly IMailService mailService;
 
         private readonly string gmeEmail = "alerts.one@monitoring.example";
@@ -21,10 +21,10 @@ namespace CustomerSubscriptionDashBoard.Services
 
 
         private HttpClient client= new HttpClient();
-        public LandingPageService(IGenericRepository<LandingPage> repe,IGenericRepository<LandingPageLog> repeLog,IMailService MailService)
+        public LandingPageService(IGenericRepository<LandingPage> repo,IGenericRepository<LandingPageLog> repoLog,IMailService MailService)
         {
-            _Repe = repe;
-            _RepeLog = repeLog;
+            _Repo = repo;
+            _RepoLog = repoLog;
             mailService = MailService;
         }
 
@@ -32,7 +32,7 @@ namespace CustomerSubscriptionDashBoard.Services
         {
             // Loads every landing page with its Service included, because the alert subject and
             // body read page.Service.Name.
-            var pages = _Repe.GetAll(null,null,new string[] {"Service"}).Value.ToList();
+            var pages = _Repo.GetAll(null,null,new string[] {"Service"}).Value.ToList();
             foreach (var page in pages)
             {
                 try
@@ -63,7 +63,7 @@ namespace CustomerSubscriptionDashBoard.Services
         /// </summary>
         public async Task SendEmailDownPages()
         {
-            var pages =  _Repe.GetAll(p=>p.IsActive==false,null,new string[] {"Service"}).Value.ToList();
+            var pages =  _Repo.GetAll(p=>p.IsActive==false,null,new string[] {"Service"}).Value.ToList();
             if (pages.Count > 0)
             {
 
@@ -99,8 +99,8 @@ namespace CustomerSubscriptionDashBoard.Services
             // check, not this failure.
             page.LastUpdate = DateTime.UtcNow;
             page.IsActive = status;
-            _Repe.Update(page);
-            _Repe.Save();
+            _Repo.Update(page);
+            _Repo.Save();
 
             
             // One log row is written per check, whether it succeeded or failed, giving a history
@@ -111,8 +111,8 @@ namespace CustomerSubscriptionDashBoard.Services
                 Status = status,
                 DateTime = DateTime.UtcNow,
             };
-            _RepeLog.Insert(log);
-            _RepeLog.Save();
+            _RepoLog.Insert(log);
+            _RepoLog.Save();
         }
 
         private async Task SendMail(List<LandingPage> pages,string toEmail)
@@ -121,7 +121,7 @@ namespace CustomerSubscriptionDashBoard.Services
             {
                 ToEmail = toEmail,
                 Subject = $"List of LANDING PAGE DOWN",
-                Body = EmailNotifiBody(pages)
+                Body = EmailNotifyBody(pages)
             };
             await mailService.SendEmailAsync(mail);
 
@@ -134,7 +134,7 @@ namespace CustomerSubscriptionDashBoard.Services
             {
                 ToEmail = toEmail,
                 Subject = $"LANDING PAGE {page.Service.Name} IS DOWN RIGHT NOW !!!",
-                Body = EmailNotifiBody(page)
+                Body = EmailNotifyBody(page)
             };
             await mailService.SendEmailAsync(mail);
 
@@ -144,7 +144,7 @@ namespace CustomerSubscriptionDashBoard.Services
         /// <summary>
         /// Builds the HTML body for a single down page; page.Service must be loaded.
         /// </summary>
-        private string EmailNotifiBody(LandingPage page)
+        private string EmailNotifyBody(LandingPage page)
         {
             var sb = new StringBuilder();
             sb.Append(@"<p style=""line-height: 1; text-align: center;""> </p>");
@@ -164,7 +164,7 @@ namespace CustomerSubscriptionDashBoard.Services
         /// Same layout as the single-page body, repeated once per page; an empty list gives only
         /// the header paragraphs.
         /// </summary>
-        private string EmailNotifiBody(List<LandingPage> pages)
+        private string EmailNotifyBody(List<LandingPage> pages)
         {
             var sb = new StringBuilder();
             sb.Append(@"<p style=""line-height: 1; text-align: center;""> </p>");

@@ -10,19 +10,19 @@ namespace CustomerSubscriptionDashBoard.Services
     {
 
         private readonly IGenericRepository<RenravelServiceReport> _Repo;
-        private readonly IGenericRepository<RenravelPushNotifyModel> _RepoNotfi;
+        private readonly IGenericRepository<RenravelPushNotifyModel> _RepoNotify;
         private readonly IGenericRepository<Service> _RepoSer;
 
-        public ReportService(IGenericRepository<RenravelServiceReport> Repo, IGenericRepository<RenravelPushNotifyModel> RepoNotfi, IGenericRepository<Service> RepoService)
+        public ReportService(IGenericRepository<RenravelServiceReport> Repo, IGenericRepository<RenravelPushNotifyModel> RepoNotify, IGenericRepository<Service> RepoService)
         {
             _Repo = Repo;
-            _RepoNotfi = RepoNotfi;
+            _RepoNotify = RepoNotify;
             _RepoSer = RepoService;
         }
         /// <summary>
         /// Recomputes the stored daily report of every Renravel service for the given date.
         /// </summary>
-        public async Task CaluclateReport(DateTime date)
+        public async Task CalculateReport(DateTime date)
         {
             var services = _RepoSer.GetAll(s => s.company == telecomCompany.Renravel).Value.Select(s=>s.Id).ToList();
             foreach (var serviceId in services)
@@ -66,7 +66,7 @@ namespace CustomerSubscriptionDashBoard.Services
         /// </summary>
         private NotifyTotalDTO GetTotalByDate(DateTime date , Guid serviceId)
         {
-            List<RenravelPushNotifyModel> notifys = _RepoNotfi.GetAll(n => n.ServiceId == serviceId && n.Day == date.Day && n.Month == date.Month && n.Year == date.Year).Value.ToList();
+            List<RenravelPushNotifyModel> notifys = _RepoNotify.GetAll(n => n.ServiceId == serviceId && n.Day == date.Day && n.Month == date.Month && n.Year == date.Year).Value.ToList();
             NotifyTotalDTO report = new NotifyTotalDTO()
             {
                 service = _RepoSer.GetById(serviceId),
@@ -74,7 +74,7 @@ namespace CustomerSubscriptionDashBoard.Services
                 totalPriceDay = notifys.Where(c => c.status == "1").Sum(c => c.amount).Value,
 
                 totalNew = notifys.Where(c => c.sub_date.Value.Date == date.Date && c.status == "1").Count(),
-                totalUnSupbscription = notifys.Where(c => c.unsubscription.Value).Count(),
+                totalUnsubscription = notifys.Where(c => c.unsubscription.Value).Count(),
                 date = date,
             };
             return report;
@@ -91,7 +91,7 @@ namespace CustomerSubscriptionDashBoard.Services
             List<NotifyTotalDTO> reports = new List<NotifyTotalDTO>();
             if(!_Repo.GetAll(c=>c.Day==day.Day&&c.Month==day.Month&&c.Year == day.Year).Value.Any())
             {
-                CaluclateReport(day);
+                CalculateReport(day);
                 return null;
             }
 
@@ -107,7 +107,7 @@ namespace CustomerSubscriptionDashBoard.Services
                 {
                     service = service,
                     totalDay = report.Total,
-                    totalUnSupbscription = report.TotalUnsub,
+                    totalUnsubscription = report.TotalUnsub,
                     totalNew = report.TotalNew,
                     date = day,
                     totalPriceDay = report.TotalAmount,

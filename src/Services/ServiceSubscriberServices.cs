@@ -61,7 +61,7 @@ namespace CustomerSubscriptionDashBoard.Services
                 .OrderBy(ss => ss.updated_at).ToList();
         }
 
-        public ServicesSubscribeWithTotalsModel GetBySerivceId(Guid id)
+        public ServicesSubscribeWithTotalsModel GetByServiceId(Guid id)
         {
             var serviceSubscribers = serviceSubscriberRepo.GetAll(ss => ss.ServiceId == id).Value;
             return counting(serviceSubscribers);
@@ -76,7 +76,7 @@ namespace CustomerSubscriptionDashBoard.Services
         /// <summary>
         /// Pages are fixed at 30 rows each.
         /// </summary>
-        public IEnumerable<ServiceSubscriber> GetBySerivceId(Guid id,int pageNumber)
+        public IEnumerable<ServiceSubscriber> GetByServiceId(Guid id,int pageNumber)
         {
             return serviceSubscriberRepo.GetAll(ss => ss.ServiceId == id,null,null,30,pageNumber).Value;
         }

@@ -56,8 +56,8 @@ namespace CustomerSubscriptionDashBoard.Services
 
         public async Task<ServicesSubscribeWithTotalsModel> SubscribersList(Guid id, int pageNumber)
         {
-            var res = serSubService.GetBySerivceId(id);
-            res.serviceSubscribers = serSubService.GetBySerivceId(id, pageNumber);
+            var res = serSubService.GetByServiceId(id);
+            res.serviceSubscribers = serSubService.GetByServiceId(id, pageNumber);
             res.service = serviceRepo.GetById(id);
             res.totalCharging = await TotalChargingDaysByService(id);
             // Today's and this month's figures come from the per-day charging log keyed on UTC
@@ -97,7 +97,7 @@ namespace CustomerSubscriptionDashBoard.Services
             var serviceList = serviceRepo.GetAll().Value.OrderBy(service=>service.company).ThenBy(service=>service.CreatedDate).ToList();
             foreach(Service i in serviceList)
             {
-                ServicesSubscribeWithTotalsModel serviceTotal = serSubService.GetBySerivceId(i.Id);
+                ServicesSubscribeWithTotalsModel serviceTotal = serSubService.GetByServiceId(i.Id);
                 serviceTotal.service = i;
                 res.Add(serviceTotal);
             }
@@ -130,8 +130,8 @@ namespace CustomerSubscriptionDashBoard.Services
             serviceTotal.subscribers = subscribers.Select(s => s.serviceSubscriber).Distinct().OrderBy(s => s.Id).ToList().Count();
             // Periods still open, or ending after the date, are cut at the date so the charging
             // total covers only days up to and including it (start the 1st, date the 4th gives 4).
-            var charginSubscribers = subscribers.Where(s => s.end == null || s.end.Value.Date > date.Date).ToList();
-            foreach (var i in charginSubscribers)
+            var chargingSubscribers = subscribers.Where(s => s.end == null || s.end.Value.Date > date.Date).ToList();
+            foreach (var i in chargingSubscribers)
             {
                 // Removing and re-adding keeps the list holding the modified item; the sum then
                 // uses the recalculated days.

@@ -118,7 +118,7 @@ public class AdCompaniesTests(AppFixture app)
         await Confirm(clicks[1], service, "249911000005");
         using (var scope = app.Services.CreateScope())
         {
-            await scope.ServiceProvider.GetRequiredService<IAdClickReportService>().CaluclateReport(DateTime.Now);
+            await scope.ServiceProvider.GetRequiredService<IAdClickReportService>().CalculateReport(DateTime.Now);
         }
 
         var report = app.Db(db => db.AdClickReports.Single(r => r.ServiceId == service.Id && r.AdCompanyId == partner.Id));

@@ -98,7 +98,7 @@ public class LandingPagesTests(AppFixture app)
         app.Db(db => { db.RenravelPushNotifyModels.Add(cleared); return db.SaveChanges(); });
         try
         {
-            app.Services.GetServices<IHostedService>().OfType<BackgroundJobsService>().Single().refershDayTotal(null!);
+            app.Services.GetServices<IHostedService>().OfType<BackgroundJobsService>().Single().refreshDayTotal(null!);
             for (var i = 0; i < 100 && !app.Errors.Any(e => e is InvalidOperationException); i++) await Task.Delay(100);
 
             Assert.Contains(app.Errors, e => e is InvalidOperationException);
