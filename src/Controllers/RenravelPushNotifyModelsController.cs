@@ -8,7 +8,6 @@ using CustomerSubscriptionDashBoard.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
-using System.ComponentModel.Design;
 using System.IdentityModel.Tokens.Jwt;
 
 namespace CustomerSubscriptionDashBoard.Controllers

@@ -14,8 +14,7 @@ namespace CustomerSubscriptionDashBoard.Controllers
         [HttpGet]
         public async Task<ActionResult<double>> TotalChargingDays()
         {
-            var totalResult = service.TotalChargingDays().Result;
-            return Ok(totalResult);
+            return Ok(service.TotalChargingDays().Result);
         }
       
     }

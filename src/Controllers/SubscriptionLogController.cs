@@ -5,7 +5,6 @@ using CustomerSubscriptionDashBoard.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
-using Pomelo.EntityFrameworkCore.MySql.Query.Internal;
 using System.IdentityModel.Tokens.Jwt;
 
 

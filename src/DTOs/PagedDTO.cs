@@ -1,11 +1,11 @@
 namespace CustomerSubscriptionDashBoard.DTOs
 {
     /// <summary>
-    /// IEntity is a plain type parameter. SearchResultCount is kept apart from entities.Count.
+    /// SearchResultCount is kept apart from entities.Count.
     /// </summary>
-    public class PagedDTO<IEntity>
+    public class PagedDTO<TEntity>
     {
-        public List<IEntity> entities {  get; set; }
+        public List<TEntity> entities {  get; set; }
         public int SearchResultCount { get; set; }
         public int? NextPage { get; set; }
         public int? BackPage { get; set; }

@@ -71,7 +71,7 @@ namespace CustomerSubscriptionDashBoard.Scheduler
                 sw.Close();
             }
             // The done line is written only after the charging request's response arrives.
-            await client.GetAsync(Url); ;
+            await client.GetAsync(Url);
 
             log();
         }

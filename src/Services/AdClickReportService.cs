@@ -95,11 +95,7 @@ namespace CustomerSubscriptionDashBoard.Services
             // Partner and service are loaded together with each row because building the totals
             // reads from them.
             var ent = _Repo.GetAll(t=>t.Day==day.Day && t.Month == day.Month && t.Year == day.Year,null, new string[] { "AdCompany", "Service" }).Value.ToList();
-            var data = ent.Select(e =>
-            {
-                return TotalAdClickDTO.GetTotal(e, day);
-            }).OrderByDescending(e=>e.totalDayConversions).ToList();
-            return data;
+            return ent.Select(e => TotalAdClickDTO.GetTotal(e, day)).OrderByDescending(e=>e.totalDayConversions).ToList();
         }
     }
 }

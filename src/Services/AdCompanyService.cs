@@ -35,9 +35,7 @@ namespace CustomerSubscriptionDashBoard.Services
                 // every click that contains it.
                 acc = acc.Where(c => c.PhoneNumber != null && c.PhoneNumber.Contains(phone)).ToList();
             }
-            var accDTO = acc.Select(c=> { return AdClickDTO.GetDTO(c); }).ToList();
-
-            return accDTO;
+            return acc.Select(AdClickDTO.GetDTO).ToList();
         }
         public async Task CreateCompany(CreateAdCompanyDTO createAdCompanyDTO)
         {
@@ -49,8 +47,7 @@ namespace CustomerSubscriptionDashBoard.Services
         public async Task<AdCompanyDTO> GetById(Guid id)
         {
             var find = _Repo.GetById(id);
-            var findDTO =  AdCompanyDTO.GetDTO(find);
-            return findDTO;
+            return AdCompanyDTO.GetDTO(find);
         }
 
         public async Task UpdateCompany(AdCompanyDTO adCompanyDTO)

@@ -1,7 +1,6 @@
 using CustomerSubscriptionDashBoard.DTOs;
 using CustomerSubscriptionDashBoard.Entities;
 using CustomerSubscriptionDashBoard.GenericRepository;
-using Microsoft.EntityFrameworkCore.Storage;
 using System.Text;
 
 namespace CustomerSubscriptionDashBoard.Services

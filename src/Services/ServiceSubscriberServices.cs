@@ -7,9 +7,9 @@ namespace CustomerSubscriptionDashBoard.Services
 {
     public class ServiceSubscriberServices
     {
-        private readonly IGenericRepository<CustomerSubscriptionDashBoard.Entities.ServiceSubscriber> serviceSubscriberRepo;
+        private readonly IGenericRepository<ServiceSubscriber> serviceSubscriberRepo;
 
-        public ServiceSubscriberServices(IGenericRepository<CustomerSubscriptionDashBoard.Entities.ServiceSubscriber> Repo)
+        public ServiceSubscriberServices(IGenericRepository<ServiceSubscriber> Repo)
         {
             this.serviceSubscriberRepo = Repo;
         }
@@ -37,8 +37,7 @@ namespace CustomerSubscriptionDashBoard.Services
             // Sorted by company, then service, then creation time so the list groups rows per
             // service.
             var subs = serviceSubscriberRepo.GetAll(null,null,new string[] {"service" }).Value.OrderBy(ss => ss.service.company).ThenBy(ss=>ss.service.Name).ThenBy(ss => ss.created_at).ToList();
-            var models = subs.Select(ss =>  serSubscriberModel.GetDTO(ss));
-            return models;
+            return subs.Select(serSubscriberModel.GetDTO);
         }
 
 
@@ -87,8 +86,7 @@ namespace CustomerSubscriptionDashBoard.Services
        /// </summary>
        public ServiceSubscriber GetByLogDTO(CreateLogDTO logDTO)
         {
-            var serviceSubscriber =  serviceSubscriberRepo.GetAll(ss=>ss.subscriberPhone==logDTO.subscriberPhone&&ss.ServiceId==logDTO.serviceId).Value.FirstOrDefault();
-            return serviceSubscriber;
+            return serviceSubscriberRepo.GetAll(ss=>ss.subscriberPhone==logDTO.subscriberPhone&&ss.ServiceId==logDTO.serviceId).Value.FirstOrDefault();
         }
 
         /// <summary>

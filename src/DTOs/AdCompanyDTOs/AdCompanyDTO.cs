@@ -1,8 +1,4 @@
 using CustomerSubscriptionDashBoard.Entities;
-using Microsoft.IdentityModel.Tokens;
-using System.Linq.Expressions;
-using System.Net.NetworkInformation;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace CustomerSubscriptionDashBoard.DTOs.AdCompanyDTOs
 {

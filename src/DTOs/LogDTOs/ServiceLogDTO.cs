@@ -1,5 +1,4 @@
 using CustomerSubscriptionDashBoard.Entities;
-using System.Runtime.ConstrainedExecution;
 
 namespace CustomerSubscriptionDashBoard.DTOs.LogDTOs
 {
